@@ -266,7 +266,7 @@ public class SPTutor : MonoBehaviour
 		squares = new List<GameObject> ();
 		Variables.Instance.posSquares = new List<GameObject> ();
 		Variables.Instance.squaresDown = new List<GameObject> ();
-		Variables.Instance.numPos = new List<int> ();
+		Variables.Instance.numPos = new List<byte> ();
 		Variables.Instance.square = new List<Square> ();
 		Variables.Instance.wayV = new List<GameObject> ();
 		Variables.Instance.wayH = new List<GameObject> ();
@@ -310,9 +310,9 @@ public class SPTutor : MonoBehaviour
 				squares.Last ().transform.localPosition = pos0;
 				// Here numPos and startNumPos start as the identity, one entry per position, in
 				// the same order as posSquares, squaresDown and the link lists.
-				Variables.Instance.numPos.Add (squares.Count - 1);
+				Variables.Instance.numPos.Add ((byte)(squares.Count - 1));
 				Variables.Instance.square.Add (squares.Last ().GetComponent<Square> ());
-				Variables.Instance.square.Last ().startNumPos = squares.Count - 1;
+				Variables.Instance.square.Last ().startNumPos = (byte)(squares.Count - 1);
 
 				Variables.Instance.squaresDown.Add (new GameObject ("sqDown"));
 				Variables.Instance.squaresDown.Last ().transform.SetParent (sqDown.transform);
@@ -360,9 +360,9 @@ public class SPTutor : MonoBehaviour
 		// In hint mode the order is reset to the identity, so every square stays at its own start
 		// position, which is the solved layout.
 		if (Variables.Instance.rndNums == null || Variables.Instance.hint) {
-			Variables.Instance.rndNums = new List<int> ();
+			Variables.Instance.rndNums = new List<byte> ();
 			for (int i = 0; i < Variables.Instance.maxSQ; i++)
-				Variables.Instance.rndNums.Add (i);
+				Variables.Instance.rndNums.Add ((byte)i);
 		}
 
 		// Each pinned square i is swapped into slot i of rndNums, and whatever sat there moves to
@@ -372,7 +372,7 @@ public class SPTutor : MonoBehaviour
 			if (fixNums [i]) {
 				int index = Variables.Instance.rndNums.FindIndex (x => x == i);
 				Variables.Instance.rndNums [index] = Variables.Instance.rndNums [i];
-				Variables.Instance.rndNums [i] = i;
+				Variables.Instance.rndNums [i] = (byte)i;
 			}
 		}
 
@@ -714,7 +714,7 @@ public class SPTutor : MonoBehaviour
 			if (Mathf.Abs(Variables.Instance.square [i + Variables.Instance.maxXY].type) == Mathf.Abs(Variables.Instance.square [i].type))
 				num++;
 
-			Variables.Instance.square [i].SetNum (num);
+			Variables.Instance.square [i].SetNum ((byte)num);
 		}
 			
 	}
@@ -745,14 +745,14 @@ public class SPTutor : MonoBehaviour
 				// order, and every later child shifts by one.
 				if (nodeInCollection.ChildNodes.Count > maxXY + startAddition) {
 					startAddition++;
-					Variables.Instance.rndNums = new List<int> ();
+					Variables.Instance.rndNums = new List<byte> ();
 					List<string> nn = nodeInCollection.ChildNodes [0].InnerText.Split (',').ToList ();
 					foreach (var item in nn)
-						Variables.Instance.rndNums.Add (System.Convert.ToInt16(item));
+						Variables.Instance.rndNums.Add (System.Convert.ToByte(item));
 				} else {
-					Variables.Instance.rndNums = new List<int> ();
+					Variables.Instance.rndNums = new List<byte> ();
 					for (int n = 0; n < Variables.Instance.maxSQ; n++)
-						Variables.Instance.rndNums.Add (n);
+						Variables.Instance.rndNums.Add ((byte)n);
 					Shuffle (Variables.Instance.rndNums);
 				}
 
@@ -791,7 +791,7 @@ public class SPTutor : MonoBehaviour
 						// startAddition = 2 on a node of 7 children, child 6 fills squares 0..4
 						// and child 2 fills squares 20..24. fixNums is appended in that same
 						// order, which keeps fixNums[k] aligned with square k.
-						Variables.Instance.square[maxXY*(maxXY - 1 - i + startAddition) + j].SetType(numType);
+						Variables.Instance.square[maxXY*(maxXY - 1 - i + startAddition) + j].SetType((sbyte)numType);
 						// Types zero and below, which are empty or negative, are pinned in place
 						// by ShuffleSquares. Positive types are shuffled.
 						if (numType <= 0)
