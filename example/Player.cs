@@ -40,6 +40,7 @@ public static class Player
 		Host.Scene("MainMenu", MainMenu);
 		Host.Scene("SelectLevel", SelectLevel);
 		Host.Scene("Game", Game);
+		Host.Scene("Tutorial", Tutorial);
 
 		new GameObject("Variables").AddComponent<Variables>();
 		Assets assets = new GameObject("Assets").AddComponent<Assets>();
@@ -254,5 +255,13 @@ public static class Player
 			if (name == "CONFIRM" || name == "RATE") Button("ButtonYes", window, 0f, -100f, 200f, 100f);
 			window.SetActive(false);
 		}
+	}
+
+	static void Tutorial()
+	{
+		Obj("Tutorial").AddComponent<SPTutor>();
+		Board("ButtonNextTutor");
+		Text("NumHints", Find("HEAD"), 0f, -90f);
+		Button("ButtonContinue", Find("DownRight"), -60f, 60f);
 	}
 }

@@ -141,7 +141,8 @@ public class Square : MonoBehaviour
 				posXYZ = transform.localPosition;
 				posXYZ.z = 0;
 				transform.localPosition = posXYZ;	
-				Variables.Instance.spGame.ShowWays ();
+				if (Variables.Instance.windowName == "Tutorial") Variables.Instance.spTutor.ShowWays ();
+				else Variables.Instance.spGame.ShowWays ();
 				if (selHint) {
 					Variables.Instance.selectedSquare = null;
 					// A hinted tile flips the sign of its type when it lands, so a positive type
