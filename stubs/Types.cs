@@ -72,7 +72,6 @@ namespace UnityEngine
 		static readonly System.Random rng = new System.Random();
 		/// <summary>The maximum is excluded.</summary>
 		public static int Range(int min, int max) => rng.Next(min, max);
-		public static float Range(float min, float max) => min + (float)rng.NextDouble() * (max - min);
 	}
 
 	public static class Time
