@@ -19,9 +19,7 @@ namespace UnityEngine
 		public static T Instantiate<T>(T original) where T : Object
 		{
 			GameObject copy = Host.Copy((GameObject)(Object)original, null);
-			foreach (GameObject g in copy.Tree(false))
-				foreach (Component c in g.components.ToArray())
-					Host.Awake(c);
+			copy.Wake();
 			return (T)(Object)copy;
 		}
 
@@ -73,10 +71,15 @@ namespace UnityEngine
 		public void SetActive(bool value)
 		{
 			active = value;
-			if (value)
-				foreach (GameObject g in Tree(false))
-					foreach (Component c in g.components.ToArray())
-						Host.Awake(c);
+			if (value) Wake();
+		}
+
+		/// <summary>Awake for the behaviours in this tree that are active and have not had it.</summary>
+		internal void Wake()
+		{
+			foreach (GameObject g in Tree(false))
+				foreach (Component c in g.components.ToArray())
+					Host.Awake(c);
 		}
 
 		public T AddComponent<T>() where T : Component, new()
