@@ -36,6 +36,7 @@ public static class Player
 		Host.Reset();
 		Application.isEditor = editor;
 		Application.persistentDataPath = Path.GetFullPath(data);
+		Directory.CreateDirectory(data);
 		Host.Scene("Preloader", Preloader);
 		Host.Scene("MainMenu", MainMenu);
 		Host.Scene("SelectLevel", SelectLevel);
