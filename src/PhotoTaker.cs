@@ -27,6 +27,7 @@ public class PhotoTaker : MonoBehaviour
         screenTexture.Apply();
 
         byte[] dataToSave = screenTexture.EncodeToPNG(); 
+        Destroy(screenTexture);
         string destination = Path.Combine(Application.persistentDataPath, "ScreenShot.png"); 
    
         File.WriteAllBytes(destination, dataToSave);
@@ -40,7 +41,7 @@ public class PhotoTaker : MonoBehaviour
   
             AndroidJavaClass uriClass = new AndroidJavaClass("android.net.Uri");      
             AndroidJavaObject uriObject = uriClass.CallStatic<AndroidJavaObject>("parse", "file://" + destination);
-              intentObject.Call<AndroidJavaObject>("setType", "image/jpeg");
+              intentObject.Call<AndroidJavaObject>("setType", "image/png");
             intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_STREAM"), uriObject);
            
             int score = 0;

@@ -10,6 +10,7 @@ public class RandomNotRepeat : System.Random
     private int _min;
     private int _max;
     private Stack<int> list;
+    private static Random rnd = new Random();
 
     public RandomNotRepeat(int minValue, int maxValue)
     {
@@ -20,7 +21,6 @@ public class RandomNotRepeat : System.Random
 
     protected void genList()
     {
-        Random rnd = new Random();
         List<int> listLocal = new List<int>();
 
         for (int i = 0; i < _max - _min; i++)

@@ -116,10 +116,10 @@ public class SPGame : MonoBehaviour {
 			if (Input.anyKeyDown && (Input.GetKey (KeyCode.M))) { // "m"
 				if (Variables.Instance.hint) {
 					Variables.Instance.hint = false;
-					if (Variables.Instance.currentLevel < Variables.Instance.numLevelsMax)
-						Variables.Instance.currentLevel++;
 					if (Variables.Instance.currentLevel == Variables.Instance.openLevesPack [Variables.Instance.currentBox])
 						Variables.Instance.openLevesPack [Variables.Instance.currentBox]++;
+					if (Variables.Instance.currentLevel < Variables.Instance.numLevelsMax)
+						Variables.Instance.currentLevel++;
 					LevelNext2 ();
 				} else {
 					ShowHint ();

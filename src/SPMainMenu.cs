@@ -52,7 +52,7 @@ public class SPMainMenu : MonoBehaviour
 		if(sdvig) {
 			time = Time.time - timeStart;
 			
-			newEndPoin.x = endPos.x;
+			newEndPoin.y = endPos.y;
 
 			// Lerp clamps its factor to 1, so once time*speed reaches 1 the position stays at
 			// endPos.

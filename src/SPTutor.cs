@@ -39,12 +39,12 @@ public class SPTutor : MonoBehaviour
 			if (Input.GetKey (KeyCode.M)) { // next level
 				if (Variables.Instance.hint) {
 					Variables.Instance.hint = false;
-					if (Variables.Instance.currentLevel < Variables.Instance.numLevelsMax)
-						Variables.Instance.currentLevel++;
-
 					// This mirrors LevelComplete's rule for opening the next level in the pack.
 					if (Variables.Instance.currentLevel == Variables.Instance.openLevesPack [Variables.Instance.currentBox])
 						Variables.Instance.openLevesPack [Variables.Instance.currentBox]++;
+					if (Variables.Instance.currentLevel < Variables.Instance.numLevelsMax)
+						Variables.Instance.currentLevel++;
+
 					LevelNext2 ();
 				} else {
 					ShowHint ();

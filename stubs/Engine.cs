@@ -308,7 +308,11 @@ namespace UnityEngine
 				c.gameObject.components.Remove(c);
 				return;
 			}
-			GameObject root = (GameObject)o;
+			if (o is not GameObject root)
+			{
+				o.destroyed = true;
+				return;
+			}
 			foreach (GameObject g in root.Tree(false).ToArray())
 			{
 				g.destroyed = true;
