@@ -35,8 +35,7 @@ public static class Player
 	{
 		Host.Reset();
 		Application.isEditor = editor;
-		Application.persistentDataPath = Path.GetFullPath(data);
-		Directory.CreateDirectory(data);
+		Application.persistentDataPath = data;
 		Host.Scene("Preloader", Preloader);
 		Host.Scene("MainMenu", MainMenu);
 		Host.Scene("SelectLevel", SelectLevel);

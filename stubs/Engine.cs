@@ -302,17 +302,9 @@ namespace UnityEngine
 
 		static void Kill(Object o)
 		{
-			if (o is Component c)
-			{
-				c.destroyed = true;
-				c.gameObject.components.Remove(c);
-				return;
-			}
-			if (o is not GameObject root)
-			{
-				o.destroyed = true;
-				return;
-			}
+			o.destroyed = true;
+			if (o is Component c) c.gameObject.components.Remove(c);
+			if (o is not GameObject root) return;
 			foreach (GameObject g in root.Tree(false).ToArray())
 			{
 				g.destroyed = true;

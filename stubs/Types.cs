@@ -109,7 +109,9 @@ namespace UnityEngine
 	public static class Application
 	{
 		public static bool isEditor { get; set; }
-		public static string persistentDataPath { get; set; } = ".";
+		static string dataPath = ".";
+		/// <summary>The folder is made when set, as a device's data folder always exists.</summary>
+		public static string persistentDataPath { get => dataPath; set => dataPath = Directory.CreateDirectory(value).FullName; }
 		/// <summary>The scene changes at the start of the next frame.</summary>
 		public static void LoadLevel(string name) => Host.pending = name;
 		public static void OpenURL(string url) => Console.WriteLine("OpenURL " + url);
@@ -139,7 +141,6 @@ namespace UnityEngine
 		public static void SetInt(string key, int value) => Values[key] = value;
 		public static void Save()
 		{
-			Directory.CreateDirectory(Application.persistentDataPath);
 			File.WriteAllLines(FilePath, Values.Select(p => p.Key + "=" + p.Value));
 		}
 	}
