@@ -25,12 +25,12 @@ public class LevelButton : MonoBehaviour {
 		img = GetComponent<SpriteRenderer>();
 		// Integer division gives the chapter number plus one, then % 7 cycles through seven
 		// colours. For example, num 1 gives 1, num 26 gives 2, and num 151 gives 7 % 7 = 0.
-		int idcolor = (int) Mathf.RoundToInt( (num - 1 + 25)/25) % 7;
+		int idcolor = Mathf.RoundToInt( (num - 1 + 25)/25) % 7;
 		Color32 matColor = Variables.Instance.HexToRGB (Variables.Instance.colors[idcolor]);
 		
 		if (Variables.Instance.spSelectLevel.openLevels >= num) {
 			img.sprite = Assets.Instance.levelUnlock;
-			img.color = (Color)matColor;
+			img.color = matColor;
 			unlocked = true;
 			GetComponentsInChildren<TextMesh>()[0].text = num.ToString();
 			GetComponentsInChildren<TextMesh>()[1].text = num.ToString();
@@ -58,7 +58,7 @@ public class LevelButton : MonoBehaviour {
 		gameObject.SetActive(true);
 		// The show animation plays only for buttons whose chapter index, (num - 1) / 25, equals
 		// -chapterCurrent.
-		if (Mathf.RoundToInt((float)((num - 1) / 25)) == -Variables.Instance.spSelectLevel.chapterCurrent) {
+		if (Mathf.RoundToInt((num - 1) / 25) == -Variables.Instance.spSelectLevel.chapterCurrent) {
 			anim.Play("ShowLB");
 		}
 		if (animScaleLoop) {
@@ -72,7 +72,7 @@ public class LevelButton : MonoBehaviour {
 	}
 	
 	void Hide2() {
-		if (Mathf.RoundToInt((float)((num - 1) / 25)) == -Variables.Instance.spSelectLevel.chapterCurrent) {
+		if (Mathf.RoundToInt((num - 1) / 25) == -Variables.Instance.spSelectLevel.chapterCurrent) {
 			anim.Play("HideLB");
 		}
 	}

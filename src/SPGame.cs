@@ -242,7 +242,7 @@ public class SPGame : MonoBehaviour {
 		Variables.Instance.numLevelsMax = Assets.Instance.nodelist[Variables.Instance.currentBox].Count;
         
 		t5.text = Variables.Instance.boxTitle[Variables.Instance.currentBox];
-		t5.color = (Color)Variables.Instance.HexToRGB(Variables.Instance.colorTitle[Variables.Instance.currentBox]);
+		t5.color = Variables.Instance.HexToRGB(Variables.Instance.colorTitle[Variables.Instance.currentBox]);
 		
 		Variables.Instance.maxXY = Variables.Instance.levelSize[Variables.Instance.currentBox];
 		// Boards are square, so maxSQ = maxXY². Indices are stored as bytes, which limits a board

@@ -209,7 +209,7 @@ public class SPMainMenu : MonoBehaviour
 			}
 			
 			_posXY = posXY;
-			_posXY.x = _posXY.x - (float)dX;
+			_posXY.x = _posXY.x - dX;
 			screen.transform.localPosition = _posXY;
 		} else {
 			

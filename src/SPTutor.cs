@@ -304,7 +304,7 @@ public class SPTutor : MonoBehaviour
 				Variables.Instance.posSquares.Last ().transform.SetParent (parent.transform);
 				Variables.Instance.posSquares.Last ().transform.localPosition = posXYZ;
 
-				squares.Add ((GameObject)Instantiate (Assets.Instance.square));// новый квадрат
+				squares.Add (Instantiate (Assets.Instance.square));// новый квадрат
 				squares.Last ().name = "Square";
 				squares.Last ().transform.SetParent (Variables.Instance.posSquares.Last ().transform);
 				squares.Last ().transform.localPosition = pos0;
@@ -319,7 +319,7 @@ public class SPTutor : MonoBehaviour
 				posXYZ.z = 1f;
 				Variables.Instance.squaresDown.Last ().transform.localPosition = posXYZ;
 
-				Variables.Instance.wayH.Add ((GameObject)Instantiate (Assets.Instance.way));
+				Variables.Instance.wayH.Add (Instantiate (Assets.Instance.way));
 				Variables.Instance.wayH.Last ().name = "WayH: " + (Variables.Instance.posSquares.Count - 1);
 				Variables.Instance.wayH.Last ().gameObject.SetActive (false);
 				Variables.Instance.wayHImg.Add (Variables.Instance.wayH.Last ().GetComponent<SpriteRenderer> ());
@@ -335,7 +335,7 @@ public class SPTutor : MonoBehaviour
 				Variables.Instance.wayH.Last ().transform.localPosition = posWay;
 				Variables.Instance.wayH.Last ().transform.Rotate (angl);
 
-				Variables.Instance.wayV.Add ((GameObject)Instantiate (Assets.Instance.way));
+				Variables.Instance.wayV.Add (Instantiate (Assets.Instance.way));
 				Variables.Instance.wayV.Last ().name = "WayV: " + (Variables.Instance.posSquares.Count - 1);
 				Variables.Instance.wayV.Last ().gameObject.SetActive (false);
 				Variables.Instance.wayVImg.Add (Variables.Instance.wayV.Last ().GetComponent<SpriteRenderer> ());
@@ -352,7 +352,7 @@ public class SPTutor : MonoBehaviour
 		// Grids wider than 5 are scaled down to the footprint of a 5x5 grid. For maxXY = 6 the
 		// scale is 5/6 ≈ 0.83.
 		if (Variables.Instance.maxXY > 5)
-			field.transform.localScale = new Vector3 (5f / (float)Variables.Instance.maxXY, 5f / (float)Variables.Instance.maxXY, 1f);
+			field.transform.localScale = new Vector3 (5f / Variables.Instance.maxXY, 5f / Variables.Instance.maxXY, 1f);
 	}
 
 	void ShuffleSquares ()

@@ -114,7 +114,7 @@ public class Square : MonoBehaviour
 		gameObject.SetActive (false);
 		squaresImg = GetComponent <SpriteRenderer> ();			
 		squaresImg.sprite = Assets.Instance.squareNormal;
-		posXYEnd = (Vector2)new Vector3 (0f, 0f, -2f);			
+		posXYEnd = new Vector3 (0f, 0f, -2f);			
 		gameObject.name = "SQ";
 		numObj = new GameObject ("Num");  
 		numObj.transform.parent = transform;
@@ -362,7 +362,7 @@ public class Square : MonoBehaviour
 		if (type != 0) { 
 			// The dark-slot sprite appears after a delay of 0.1 to about 0.6 s, spread by rndNums;
 			// e.g. rndNums 8 with maxSQ 16 gives 0.1 + 0.25 = 0.35 s.
-			float timeDelay = 0.1f + ((float)Variables.Instance.rndNums[startNumPos] / (float)Variables.Instance.maxSQ / 2f);
+			float timeDelay = 0.1f + ((float)Variables.Instance.rndNums[startNumPos] / Variables.Instance.maxSQ / 2f);
 			Invoke("SqDownShow", timeDelay);
 		}		
 		if (type == 0 || type == 9) {return;}
