@@ -194,7 +194,7 @@ public class SPGame : MonoBehaviour {
 	/// This is a coroutine so the board is built only after the first frame ends, once the scene
 	/// objects above have been placed.
 	/// </summary>
-	IEnumerator Start ()                                                                                                                                                                              {
+	IEnumerator Start () {
         
 		// The first three seconds after load push lastTime ahead.
 		Variables.Instance.lastTime = Time.time + 3;
@@ -379,7 +379,7 @@ public class SPGame : MonoBehaviour {
 		ways.transform.localPosition = new Vector3(0f, 0f, 0f);
 
 		sqDown = new GameObject("SQDOWN");
-		sqDown.transform.position = new Vector3 (320f, 480f, 2f); ;
+		sqDown.transform.position = new Vector3 (320f, 480f, 2f);
 		
 		Vector3 posWay;
 		Vector3 rotVector = new Vector3 (0, 0, 90);
@@ -634,13 +634,12 @@ public class SPGame : MonoBehaviour {
 
 		Variables.Instance.Save ();
 
-		string eventName = "LevelComplete-8";
 		Dictionary<string, object> parameters = new Dictionary<string, object>();
 		parameters.Add("BoxNum",Variables.Instance.currentBox);
 		parameters.Add("LevelNum",Variables.Instance.currentLevel);
 		parameters.Add("Time",Mathf.RoundToInt (Time.time - Variables.Instance.timeLevelStart));
 		parameters.Add("Moves",Variables.Instance.numMoves);
-		Analytics.CustomEvent(eventName, parameters);
+		Analytics.CustomEvent("LevelComplete-8", parameters);
 
 		Variables.Instance.score = 0;
 		// Each box's open count starts at 1, so the score is the total number of levels finished
@@ -662,12 +661,11 @@ public class SPGame : MonoBehaviour {
 		case 600:Cam.Instance.NewAchievment1();break;
 		case 700:Cam.Instance.NewAchievment1();break;
 		case 125:
-				string eventNameR = "Event" ;
 				Dictionary<string, object> parametersR = new Dictionary<string, object>();
 				parametersR.Add("Name","RateWindow");
 				parametersR.Add("BoxNum",Variables.Instance.currentBox);
 				parametersR.Add("LevelNum",Variables.Instance.currentLevel);
-				Analytics.CustomEvent(eventNameR, parametersR);
+				Analytics.CustomEvent("Event", parametersR);
 			Menu.Instance.Show("RATE");
 			break;
 		default:
@@ -679,11 +677,10 @@ public class SPGame : MonoBehaviour {
 				Music.Instance.PlayMusicTheme();
 				Variables.Instance.timeInGame = 0;
 				if (!Variables.Instance.adsRemoved) {
-					string eventName1 = "BigAds" ;
 					Dictionary<string, object> parameters1 = new Dictionary<string, object>();
 					parameters1.Add("BoxNum",Variables.Instance.currentBox);
 					parameters1.Add("LevelNum",Variables.Instance.currentLevel);
-					Analytics.CustomEvent(eventName1, parameters1);
+					Analytics.CustomEvent("BigAds", parameters1);
 					if(!Variables.Instance.editor)
 						Invoke ("ShowAds",1.3f);
 				}
@@ -738,11 +735,10 @@ public class SPGame : MonoBehaviour {
 			UpDownHide ();
 			if (Variables.Instance.currentLevel < Variables.Instance.numLevelsMax) {
 				Variables.Instance.currentLevel++;
-				string eventName = "Level" ;
 				Dictionary<string, object> parameters = new Dictionary<string, object>();
 				parameters.Add("BoxNum",Variables.Instance.currentBox);
 				parameters.Add("LevelNum",Variables.Instance.currentLevel);
-				Analytics.CustomEvent(eventName, parameters);
+				Analytics.CustomEvent("Level", parameters);
 				Invoke ("LevelNext2", 0.5f);
 			}
 			else Invoke ("LevelNext3", 0.5f);
@@ -839,8 +835,7 @@ public class SPGame : MonoBehaviour {
                     if (level.ChildNodes.Count > y + p) {
                         p++;
 						Variables.Instance.rndNums = new List <byte> ();
-						List <string> buf = level.ChildNodes[0].InnerText.Split(',').ToList();
-						foreach (string s in buf) Variables.Instance.rndNums.Add (Convert.ToByte(s));
+						foreach (string s in level.ChildNodes[0].InnerText.Split(',')) Variables.Instance.rndNums.Add (Convert.ToByte(s));
 					}
                     else {
 						Variables.Instance.rndNums = new List <byte> ();

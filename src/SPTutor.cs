@@ -541,14 +541,13 @@ public class SPTutor : MonoBehaviour
 			Variables.Instance.Save ();
 
 			// PostScore
-			string eventName = "LevelComplete";
 			Dictionary<string, object> eventData =
 				new Dictionary<string, object>();
 			eventData.Add("BoxNum", Variables.Instance.currentBox);
 			eventData.Add("LevelNum", Variables.Instance.currentLevel);
 			eventData.Add("Time",  Mathf.RoundToInt(Time.time - Variables.Instance.timeLevelStart));
 			eventData.Add("Moves", Variables.Instance.numMoves);
-			UnityAnalytics.CustomEvent(eventName, eventData);
+			UnityAnalytics.CustomEvent("LevelComplete", eventData);
 
 			// The score sums the levels passed in each pack from index 1 up, so pack 0 never
 			// counts. Packs opened to 4 and 1 give 3 + 0 = 3.
@@ -637,12 +636,11 @@ public class SPTutor : MonoBehaviour
 					Variables.Instance.currentLevel++;
 
 					{
-						string eventName = "Level";
 						Dictionary<string, object> eventData =
 							new Dictionary<string, object>();
 						eventData.Add("BoxNum", Variables.Instance.currentBox);
 						eventData.Add("LevelNum", Variables.Instance.currentLevel);
-						UnityAnalytics.CustomEvent(eventName, eventData);
+						UnityAnalytics.CustomEvent("Level", eventData);
 					}
 
 					Invoke ("LevelNext2", 0.5f);
@@ -746,8 +744,7 @@ public class SPTutor : MonoBehaviour
 				if (nodeInCollection.ChildNodes.Count > maxXY + startAddition) {
 					startAddition++;
 					Variables.Instance.rndNums = new List<byte> ();
-					List<string> nn = nodeInCollection.ChildNodes [0].InnerText.Split (',').ToList ();
-					foreach (var item in nn)
+					foreach (var item in nodeInCollection.ChildNodes [0].InnerText.Split (','))
 						Variables.Instance.rndNums.Add (System.Convert.ToByte(item));
 				} else {
 					Variables.Instance.rndNums = new List<byte> ();
@@ -764,8 +761,7 @@ public class SPTutor : MonoBehaviour
 				for (int i = nodeInCollection.ChildNodes.Count - 1; i >= startAddition; i--) { //строки
 					listNodes = nodeInCollection.ChildNodes [i].InnerText;
 					for (int j = 0; j < listNodes.Length; j++) {// столбцы
-						char c = listNodes [j];
-						switch (c.ToString ()) {
+						switch (listNodes [j].ToString ()) {
 						case "0": numType = 0;break;
 						case "1": numType = 1;break;
 						case "2": numType = 2;break;
