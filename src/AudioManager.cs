@@ -30,7 +30,7 @@ public class AudioManager : MonoBehaviour {
 	public AudioClip SoundLaughter;
 
 	private AudioSource[] audio;
-	private int nS;
+	private int channel;
 	private int numMT;
 	private static Dictionary <string, int > im;
 	
@@ -102,155 +102,155 @@ public void Play(string nameSound)
 		// The counter is advanced before the switch and before any clip is chosen, so calls that
 		// play nothing still move the rotation: after 2 it wraps to 0, giving 1, 2, 0, 1, and so
 		// on.
-		nS++;
-		if (nS>2) nS=0;
+		channel++;
+		if (channel>2) channel=0;
 		switch(nameSound)
 		{
 			case "SoundButton": //Нажатие на кнопку
-				audio[nS].clip = SoundButton;
-				audio[nS].Play();
+				audio[channel].clip = SoundButton;
+				audio[channel].Play();
 			break;
 			case "SoundShowUpDown": //появление верхники и нижники
-				audio[nS].clip = SoundUpDown;
-				audio[nS].Play();
+				audio[channel].clip = SoundUpDown;
+				audio[channel].Play();
 			break;
 			// Hiding reuses the same clip as showing; SoundLogoHide below does too.
 			case "SoundHideUpDown": //уход верхники и нижники
-				audio[nS].clip = SoundUpDown;
-				audio[nS].Play();
+				audio[channel].clip = SoundUpDown;
+				audio[channel].Play();
 			break;
 			case "SoundLogoUp": //появление логотипа игры (Андроник)
-				audio[nS].clip = SoundLogoUp;
-				audio[nS].Play();
+				audio[channel].clip = SoundLogoUp;
+				audio[channel].Play();
 			break;
 			case "SoundLogoHide": //исчезновение (Андроник)
-				audio[nS].clip = SoundUpDown;
-				audio[nS].Play();
+				audio[channel].clip = SoundUpDown;
+				audio[channel].Play();
 			break;
 			case "SoundShowButton":  //появление кнопок
-				audio[nS].clip = SoundShowButton;
-				audio[nS].Play();
+				audio[channel].clip = SoundShowButton;
+				audio[channel].Play();
 			break;
 			// Recognised names with no sound: the channel still advances but nothing plays.
 			case "SoundShowLock": //появление замка
 			break;
 			case "SoundError": // ошибка
-				audio[nS].clip = SoundError;
-				audio[nS].Play();
+				audio[channel].clip = SoundError;
+				audio[channel].Play();
 			break;
 			case "SoundShowFonMain": //появление подложки в тексте
-				audio[nS].clip = SoundShowFonMain;
-				audio[nS].Play();
+				audio[channel].clip = SoundShowFonMain;
+				audio[channel].Play();
 			break;
 			case "SoundFonWave": // волна и огонёк в заставке
-				audio[nS].clip = SoundFonWave;
-				audio[nS].Play();
+				audio[channel].clip = SoundFonWave;
+				audio[channel].Play();
 			break;
 			case "SoundLevelsShowHide": // Появление (исчезновение) карты прогресса
 			break;
 			case "SoundWelcomeHintMenu": // Появление карты прогрессса
-				audio[nS].clip = SoundWelcomeHintMenu;
-				audio[nS].Play();
+				audio[channel].clip = SoundWelcomeHintMenu;
+				audio[channel].Play();
 			break;
 			case "SoundFonGameStart": // Появление поля в игре
-				audio[nS].clip = SoundFonGameStart;
-				audio[nS].Play();
+				audio[channel].clip = SoundFonGameStart;
+				audio[channel].Play();
 			break;
 			case "SoundSQGet1": // Взяли квадратик 1
-				audio[nS].clip = SoundSQGet1;
-				audio[nS].Play();
+				audio[channel].clip = SoundSQGet1;
+				audio[channel].Play();
 			break;
 			case "SoundSQGet2": // Взяли квадратик 2
-				audio[nS].clip = SoundSQGet2;
-				audio[nS].Play();
+				audio[channel].clip = SoundSQGet2;
+				audio[channel].Play();
 			break;
 			case "SoundSQGet3": // Взяли квадратик 3
-				audio[nS].clip = SoundSQGet3;
-				audio[nS].Play();
+				audio[channel].clip = SoundSQGet3;
+				audio[channel].Play();
 			break;
 			case "SoundSQDrop1": // Бросили квадратик  1
-				audio[nS].clip = SoundSQDrop1;
-				audio[nS].Play();
+				audio[channel].clip = SoundSQDrop1;
+				audio[channel].Play();
 			break;
 			case "SoundSQDrop2": // Бросили квадратик  2
-				audio[nS].clip = SoundSQDrop2;
-				audio[nS].Play();
+				audio[channel].clip = SoundSQDrop2;
+				audio[channel].Play();
 			break;
 			case "SoundSQDrop3": // Бросили квадратик  3
-				audio[nS].clip = SoundSQDrop3;
-				audio[nS].Play();
+				audio[channel].clip = SoundSQDrop3;
+				audio[channel].Play();
 			break;
 			case "SoundSQMove1": // Перемещение 1
-				audio[nS].clip = SoundSQMove1;
-				audio[nS].Play();
+				audio[channel].clip = SoundSQMove1;
+				audio[channel].Play();
 			break;
 			case "SoundSQMove2": // Перемещение 2
-				audio[nS].clip = SoundSQMove2;
-				audio[nS].Play();
+				audio[channel].clip = SoundSQMove2;
+				audio[channel].Play();
 			break;
 			case "SoundSQMove3": // Перемещение 3
-				audio[nS].clip = SoundSQMove3;
-				audio[nS].Play();
+				audio[channel].clip = SoundSQMove3;
+				audio[channel].Play();
 			break;
 			case "SoundSQJoin1": // Соединение 1
-				audio[nS].clip = SoundSQJoin1;
-				audio[nS].Play();
+				audio[channel].clip = SoundSQJoin1;
+				audio[channel].Play();
 			break;
 			case "SoundSQJoin2": // Соединение 2
-				audio[nS].clip = SoundSQJoin2;
-				audio[nS].Play();
+				audio[channel].clip = SoundSQJoin2;
+				audio[channel].Play();
 			break;
 			case "SoundSQJoin3": // Соединение 3
-				audio[nS].clip = SoundSQJoin3;
-				audio[nS].Play();
+				audio[channel].clip = SoundSQJoin3;
+				audio[channel].Play();
 			break;
 			case "SoundGameEnd": // Окончание игры
-				audio[nS].clip = SoundGameEnd;
-				audio[nS].Play();
+				audio[channel].clip = SoundGameEnd;
+				audio[channel].Play();
 			break;
 			case "SoundScore": // Сколько набрали
-				audio[nS].clip = SoundScore;
-				audio[nS].Play();
+				audio[channel].clip = SoundScore;
+				audio[channel].Play();
 			break;
 			case "SoundNextLevel": // Перерисовка и переход на следующий уровень
-				audio[nS].clip = SoundNextLevel;
-				audio[nS].Play();
+				audio[channel].clip = SoundNextLevel;
+				audio[channel].Play();
 			break;
 			case "SoundHint": // Подсказка
-				audio[nS].clip = SoundHint;
-				audio[nS].Play();
+				audio[channel].clip = SoundHint;
+				audio[channel].Play();
 			break;
 			case "SoundRW": // Возвращение ряда
-				audio[nS].clip = SoundRW;
-				audio[nS].Play();
+				audio[channel].clip = SoundRW;
+				audio[channel].Play();
 			break;
 			case "SoundSQSwap1": // Перемещение 
-				audio[nS].clip = SoundSQSwap1;
-				audio[nS].Play();
+				audio[channel].clip = SoundSQSwap1;
+				audio[channel].Play();
 			break;
 			case "SoundSQSwap2": // Перемещение 
-				audio[nS].clip = SoundSQSwap2;
-				audio[nS].Play();
+				audio[channel].clip = SoundSQSwap2;
+				audio[channel].Play();
 			break;
 			case "SoundSQSwap3": // Перемещение 
-				audio[nS].clip = SoundSQSwap3;
-				audio[nS].Play();
+				audio[channel].clip = SoundSQSwap3;
+				audio[channel].Play();
 			break;
 			case "SoundSQSwap4": // Перемещение 
-				audio[nS].clip = SoundSQSwap4;
-				audio[nS].Play();
+				audio[channel].clip = SoundSQSwap4;
+				audio[channel].Play();
 			break;
 			case "SoundSQSwap5": // Перемещение 
-				audio[nS].clip = SoundSQSwap5;
-				audio[nS].Play();
+				audio[channel].clip = SoundSQSwap5;
+				audio[channel].Play();
 			break;
 			case "SoundSQSwap6": // Перемещение 
-				audio[nS].clip = SoundSQSwap6;
-				audio[nS].Play();
+				audio[channel].clip = SoundSQSwap6;
+				audio[channel].Play();
 			break;
 			case "SoundLaughter": // смех
-				audio[nS].clip = SoundLaughter;
-				audio[nS].Play();
+				audio[channel].clip = SoundLaughter;
+				audio[channel].Play();
 			break;
 		}
 	}
