@@ -42,10 +42,10 @@ public class LevelButton : MonoBehaviour {
 			GetComponentsInChildren<TextMesh>()[0].text = string.Empty;
 			GetComponentsInChildren<TextMesh>()[1].text = string.Empty;
 		}
-		st ();
+		StartShow ();
 	}
 	
-	void st () {
+	void StartShow () {
 		// The button stays hidden until Show runs.
 		gameObject.SetActive(false);
 		anim = gameObject.GetComponent<Animation>();
