@@ -512,7 +512,7 @@ public class SPGame : MonoBehaviour {
 			if (Mathf.Abs (sq.type) != 0)
 			if (!sqRight.selected) 
                 if (Mathf.Abs(sq.type) == Mathf.Abs(sqRight.type)) 
-                if (!sq.movie && !sqRight.movie) {
+                if (!sq.moving && !sqRight.moving) {
 					Variables.Instance.wayHImg [nSq].color = sq.color;
                     if (!Variables.Instance.wayH[nSq].activeSelf)
                     {
@@ -534,7 +534,7 @@ public class SPGame : MonoBehaviour {
 			if (Mathf.Abs (sq.type) != 0)
 			if (!sqUp.selected)
                 if (Mathf.Abs(sq.type) == Mathf.Abs(sqUp.type))
-                if (!sq.movie && !sqUp.movie) {
+                if (!sq.moving && !sqUp.moving) {
 					Variables.Instance.wayVImg [nSq].color = sq.color;
                     if (!Variables.Instance.wayV[nSq].activeSelf)
                     {
@@ -584,7 +584,7 @@ public class SPGame : MonoBehaviour {
 		
 		for (int i0 = 0; i0 < Variables.Instance.maxSQ; i0++) {
 			sq = Variables.Instance.square[Variables.Instance.numPos[i0]];
-				if (sq.sqComplete && !sq.movie && !sq.selected)
+				if (sq.sqComplete && !sq.moving && !sq.selected)
 					Variables.Instance.squareComplete ++;
 		}
 		// The join sound is throttled to one every 0.2 s. Random.Range with int arguments excludes

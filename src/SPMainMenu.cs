@@ -24,7 +24,7 @@ public class SPMainMenu : MonoBehaviour
 	/// </summary>
 	Vector2 mouseXY, posXY, startPos, _posXY;
 	bool sdvig = false;
-	bool movie = false;
+	bool moving = false;
 	public bool pressMouse = false;
 	float timeStart, time;
 	int speed = 7;
@@ -144,7 +144,7 @@ public class SPMainMenu : MonoBehaviour
 	public void OnTouchUp(Vector2 _mouseXY) {
 		if (pressMouse) {
 			pressMouse = false;
-			movie = false;
+			moving = false;
 			
 			// Positive dX means the finger moved left, which goes to the next page; 25 units is
 			// the swipe threshold.
@@ -200,7 +200,7 @@ public class SPMainMenu : MonoBehaviour
 	public void OnTouchMove(Vector2 _mouseXY) {
 		dX = (int)(mouseXY.x - _mouseXY.x);
 		dY = (int)(mouseXY.y - _mouseXY.y);
-		if (movie) {
+		if (moving) {
 			
 			// A drag beyond 25 units in either axis clears selectBox, so lifting the finger does
 			// not also pick a pack.
@@ -218,7 +218,7 @@ public class SPMainMenu : MonoBehaviour
 			if (Mathf.Abs(dX) > 5) {
 				
 				mouseXY.x = _mouseXY.x;
-				movie = true;
+				moving = true;
 			}
 		}
 		

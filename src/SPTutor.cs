@@ -419,7 +419,7 @@ public class SPTutor : MonoBehaviour
 			// positive square of the same kind.
 			if (Mathf.Abs (sq.type) != 0 && !sqRight.selected) {
 				if (Mathf.Abs (sq.type) == Mathf.Abs (sqRight.type))
-				if (!sq.movie && !sqRight.movie) {
+				if (!sq.moving && !sqRight.moving) {
 					Variables.Instance.wayHImg [nSq].color = sq.color;
 					if (!Variables.Instance.wayH [nSq].activeSelf) {
 						Variables.Instance.wayH [nSq].SetActive (true);
@@ -440,7 +440,7 @@ public class SPTutor : MonoBehaviour
 			sqUp = Variables.Instance.square [Variables.Instance.numPos [nSq + Variables.Instance.maxXY]];
 			if (Mathf.Abs (sq.type) != 0 && !sqUp.selected) {
 				if (Mathf.Abs (sq.type) == Mathf.Abs (sqUp.type))
-				if (!sq.movie && !sqUp.movie) {
+				if (!sq.moving && !sqUp.moving) {
 					Variables.Instance.wayVImg [nSq].color = sq.color;
 					if (!Variables.Instance.wayV [nSq].activeSelf) {
 						Variables.Instance.wayV [nSq].SetActive (true);
@@ -493,7 +493,7 @@ public class SPTutor : MonoBehaviour
 			sq = Variables.Instance.square [Variables.Instance.numPos [nSq]];
 			// A square counts as complete only when it is not moving and not selected. The level
 			// completes when all maxSQ squares count.
-			if (sq.sqComplete && !sq.movie && !sq.selected)
+			if (sq.sqComplete && !sq.moving && !sq.selected)
 				Variables.Instance.squareComplete++;
 		}
 

@@ -45,7 +45,7 @@ public class Square : MonoBehaviour
 	public bool selected;
 
 	// Идет перемещение квадрата
-	public bool movie;
+	public bool moving;
 
 	public bool showed;
 
@@ -80,8 +80,8 @@ public class Square : MonoBehaviour
 		
 	private int rnd123;
 	private bool soundDrop;
-	private int dD = 33;
-	private int dD2 = 25;
+	private int dragThreshold = 33;
+	private int diagonalThreshold = 25;
 	
 
 	public byte wayNums
@@ -125,7 +125,7 @@ public class Square : MonoBehaviour
 
 	void Update() 
 	{			
-		if (movie) {			
+		if (moving) {			
 			time = Time.time - startTime;
 			posXYZ.x = Mathf.Lerp (posXYStart.x, posXYEnd.x, time * speedM);
 			posXYZ.y = Mathf.Lerp (posXYStart.y, posXYEnd.y, time * speedM);
@@ -137,7 +137,7 @@ public class Square : MonoBehaviour
 			// Lerp clamps its parameter at 1, so after 1/speedM seconds the position equals
 			// posXYEnd exactly and this equality check ends the glide.
 			if ((Vector2)posXYZ == posXYEnd) {
-				movie = false;
+				moving = false;
 				posXYZ = transform.localPosition;
 				posXYZ.z = 0;
 				transform.localPosition = posXYZ;	
@@ -204,9 +204,9 @@ public class Square : MonoBehaviour
 		if (!selectMove) { 
 			dX = _mouseXY.x - (startPos.x + Variables.Instance.startPosD.x);
 			dY = _mouseXY.y - (startPos.y + Variables.Instance.startPosD.y);
-			// The drag only starts after the pointer moves more than dD units from where it was
+			// The drag only starts after the pointer moves more than dragThreshold units from where it was
 			// pressed; smaller moves count as a tap.
-			if (Mathf.Abs(dX) > dD || Mathf.Abs(dY) > dD) {
+			if (Mathf.Abs(dX) > dragThreshold || Mathf.Abs(dY) > dragThreshold) {
 				startTime = Time.time;
 				selectMove2 = false;
 				selectMove = true;
@@ -242,39 +242,39 @@ public class Square : MonoBehaviour
 		dX = _mouseXY.x - (startPos.x + Variables.Instance.startPosD.x);
 		dY = _mouseXY.y - (startPos.y + Variables.Instance.startPosD.y);
 		bool press = false;
-		if (Mathf.Abs(dX) > dD || Mathf.Abs(dY) > dD) {
-			// Diagonal swaps are tried before straight ones and need both offsets above dD2. Each
+		if (Mathf.Abs(dX) > dragThreshold || Mathf.Abs(dY) > dragThreshold) {
+			// Diagonal swaps are tried before straight ones and need both offsets above diagonalThreshold. Each
 			// branch checks the grid edge first: (numPos + 1) % maxXY != 0 means not the last
 			// column, numPos % maxXY != 0 means not the first column, numPos < maxSQ - maxXY means
 			// not the bottom row and numPos > maxXY - 1 means not the top row. Without these
 			// checks the index would wrap to another row or go outside the array.
-			if (dX > dD2 && dY >  dD2 && ((numPos + 1) % Variables.Instance.maxXY) != 0 && numPos < (Variables.Instance.maxSQ-Variables.Instance.maxXY)
+			if (dX > diagonalThreshold && dY >  diagonalThreshold && ((numPos + 1) % Variables.Instance.maxXY) != 0 && numPos < (Variables.Instance.maxSQ-Variables.Instance.maxXY)
 					&& Variables.Instance.square[Variables.Instance.numPos[numPos+Variables.Instance.maxXY+1]].type > 0) {
 				Variables.Instance.square[Variables.Instance.numPos[numPos+Variables.Instance.maxXY+1]].OnTouchDown (_mouseXY);
 				press = true;
-			} else if (dX > dD2 && dY < -dD2 && ((numPos + 1) % Variables.Instance.maxXY) != 0 && numPos > Variables.Instance.maxXY-1
+			} else if (dX > diagonalThreshold && dY < -diagonalThreshold && ((numPos + 1) % Variables.Instance.maxXY) != 0 && numPos > Variables.Instance.maxXY-1
 					&& Variables.Instance.square[Variables.Instance.numPos[numPos-Variables.Instance.maxXY+1]].type > 0) {
 				Variables.Instance.square[Variables.Instance.numPos[numPos-Variables.Instance.maxXY+1]].OnTouchDown (_mouseXY);
 				press = true;
-			} else if (dX < -dD2 && dY >  dD2 && (numPos % Variables.Instance.maxXY) != 0 && numPos < (Variables.Instance.maxSQ-Variables.Instance.maxXY)
+			} else if (dX < -diagonalThreshold && dY >  diagonalThreshold && (numPos % Variables.Instance.maxXY) != 0 && numPos < (Variables.Instance.maxSQ-Variables.Instance.maxXY)
 					&& Variables.Instance.square[Variables.Instance.numPos[numPos+Variables.Instance.maxXY-1]].type > 0) {
 				Variables.Instance.square[Variables.Instance.numPos[numPos+Variables.Instance.maxXY-1]].OnTouchDown (_mouseXY);
 				press = true;
-			} else if (dX < -dD2 && dY < -dD2 && (numPos % Variables.Instance.maxXY != 0 && numPos > Variables.Instance.maxXY-1)
+			} else if (dX < -diagonalThreshold && dY < -diagonalThreshold && (numPos % Variables.Instance.maxXY != 0 && numPos > Variables.Instance.maxXY-1)
 					&& Variables.Instance.square[Variables.Instance.numPos[numPos-Variables.Instance.maxXY-1]].type > 0) {
 				Variables.Instance.square[Variables.Instance.numPos[numPos-Variables.Instance.maxXY-1]].OnTouchDown (_mouseXY);
 				press = true;
-			} else if (dX > dD && ((numPos + 1) % Variables.Instance.maxXY) != 0 && Variables.Instance.square[Variables.Instance.numPos[numPos+1]].type > 0) {
+			} else if (dX > dragThreshold && ((numPos + 1) % Variables.Instance.maxXY) != 0 && Variables.Instance.square[Variables.Instance.numPos[numPos+1]].type > 0) {
 				Variables.Instance.square[Variables.Instance.numPos[numPos+1]].OnTouchDown (_mouseXY);
 				press = true;
-			} else if (dX < -dD && (numPos % Variables.Instance.maxXY) != 0 && Variables.Instance.square[Variables.Instance.numPos[numPos-1]].type > 0) {
+			} else if (dX < -dragThreshold && (numPos % Variables.Instance.maxXY) != 0 && Variables.Instance.square[Variables.Instance.numPos[numPos-1]].type > 0) {
 				Variables.Instance.square[Variables.Instance.numPos[numPos-1]].OnTouchDown (_mouseXY);
 				press = true;
-			} else if (dY > dD && numPos < (Variables.Instance.maxSQ-Variables.Instance.maxXY)
+			} else if (dY > dragThreshold && numPos < (Variables.Instance.maxSQ-Variables.Instance.maxXY)
 					&& Variables.Instance.square[Variables.Instance.numPos[numPos+Variables.Instance.maxXY]].type > 0) {
 				Variables.Instance.square[Variables.Instance.numPos[numPos+Variables.Instance.maxXY]].OnTouchDown (_mouseXY);
 				press = true;
-			} else if (dY < -dD && numPos > Variables.Instance.maxXY-1
+			} else if (dY < -dragThreshold && numPos > Variables.Instance.maxXY-1
 					&& Variables.Instance.square[Variables.Instance.numPos[numPos-Variables.Instance.maxXY]].type > 0) {
 				Variables.Instance.square[Variables.Instance.numPos[numPos-Variables.Instance.maxXY]].OnTouchDown (_mouseXY);
 				press = true;
@@ -286,7 +286,7 @@ public class Square : MonoBehaviour
 			if (sel > 1) {					
 				Unselect ();
 			} else {					
-				StartMovie ();
+				StartMoving ();
 			}
 		} else {
 			Unselect ();
@@ -409,7 +409,7 @@ public class Square : MonoBehaviour
 			sel = 0;
 			soundDrop = true;
 			selectMove = false;
-			StartMovie();
+			StartMoving();
 			if (Variables.Instance.hint) {selHint = true;}
 		}		
 	}	
@@ -417,7 +417,7 @@ public class Square : MonoBehaviour
 
 	public void OnTouchEnter()
 	{
-		if (movie) { return; }
+		if (moving) { return; }
 		sel = 0;
 		if (type > 0 ) { 		
 			Variables.Instance.spGame.HideSquareWay (numPos);
@@ -434,13 +434,13 @@ public class Square : MonoBehaviour
             AudioManager.Instance.Play("SoundSQSwap" + rnd123);
             #endregion Sound SQ swap
 			GetComponent<Animation>().Play("GetBox");
-			StartMovie ();						
+			StartMoving ();						
 		}				
 	}
 		
 	
 	// Запускает перемещения квадрата
-	public void StartMovie()
+	public void StartMoving()
 	{		
 		posXYZ = transform.localPosition;
 		posXYZ.z = -2f;
@@ -449,7 +449,7 @@ public class Square : MonoBehaviour
 		startTime = Time.time;		
 		numPos = (byte)Variables.Instance.posSquares.IndexOf (transform.parent.gameObject);			
 		sdv = false;
-		movie = true;		
+		moving = true;		
 		// Glide speed falls with the fourth root of the distance; e.g. a distance of 81 gives 27 -
 		// 3 = 24, and distances of 130321 or more hit the floor of 8.
 		float s = 27 - Mathf.Sqrt(Mathf.Sqrt(Mathf.Pow(posXYStart.x - posXYEnd.x, 2) + Mathf.Pow(posXYStart.y - posXYEnd.y, 2)));
@@ -466,7 +466,7 @@ public class Square : MonoBehaviour
 	// Выбирает квадрат для перемещения, запускает анимацию "Выбранного квадрата"
 	public void OnTouchDown(Vector2 _startPos, bool tap = false)
 	{
-		if (movie || Variables.Instance.levelComplete) { return; } // Если квадрат в движении выход
+		if (moving || Variables.Instance.levelComplete) { return; } // Если квадрат в движении выход
 
 		#region sel
 		sel++;
@@ -531,7 +531,7 @@ public class Square : MonoBehaviour
 			transform.parent = Variables.Instance.posSquares[startNumPos].transform;
 			// lastPos is saved so sqMoveOriginal can send the tile back to this slot.
 			lastPos = numPos;
-			StartMovie ();						
+			StartMoving ();						
 			selected = false;
 		}
 	}
@@ -540,7 +540,7 @@ public class Square : MonoBehaviour
 	{
 		if (type > 0) {
 			transform.parent = Variables.Instance.posSquares[lastPos].transform;
-			StartMovie ();
+			StartMoving ();
 		}
 	}
 
