@@ -9,7 +9,7 @@ using UnityEngine.Analytics;
 public class SPGame : MonoBehaviour {
 
 	private Vector3 posXYZ, pos0;
-	private int num, iks;
+	private int num, hintRate;
 	private byte numPos;
 	private GameObject field0;
 	private bool nextAnim, hintWay;
@@ -24,7 +24,7 @@ public class SPGame : MonoBehaviour {
 	public GameObject buttonMovie, buttonNext, buttonRules, buttonStore, buttonHint, buttonSocial;
 	private SpriteRenderer buttonNextImg;
 	private Color tempColor;
-	private bool rul4;
+	private bool rules4Shown;
     public bool rw = false;
 
     private int hh, mm, ss;
@@ -47,8 +47,8 @@ public class SPGame : MonoBehaviour {
     private int seconds; 
 
     private bool rele;
-    private float dd;
-    private float ko;
+    private float blink;
+    private float fieldScale;
 
     private float pX, pY, pX2, pY2;
     private int nX, nY, nX2, nY2;
@@ -58,10 +58,10 @@ public class SPGame : MonoBehaviour {
     public void Pos(Vector2 pos)
     {
         // Converts a screen point to grid coordinates. The screen centre (320, 480) is the board
-        // centre, and a cell spans 120 units scaled by ko. For example, with maxXY 5, ko 1 and x
+        // centre, and a cell spans 120 units scaled by fieldScale. For example, with maxXY 5, fieldScale 1 and x
         // 440, pX = 2.5 - (-120)/120 - 0.5 = 3, which is the fourth column.
-        pX = Variables.Instance.maxXY / 2f - (320 - pos.x) / (120 * ko) - 0.5f;
-        pY = Variables.Instance.maxXY / 2f - (480 - pos.y) / (120 * ko) - 0.5f;
+        pX = Variables.Instance.maxXY / 2f - (320 - pos.x) / (120 * fieldScale) - 0.5f;
+        pY = Variables.Instance.maxXY / 2f - (480 - pos.y) / (120 * fieldScale) - 0.5f;
         nX = Mathf.RoundToInt(pX);
         nY = Mathf.RoundToInt(pY);
 
@@ -87,8 +87,8 @@ public class SPGame : MonoBehaviour {
     public void NewPos(Vector2 pos)
     {
         // This is the same mapping as Pos, applied while dragging.
-        pX2 = Variables.Instance.maxXY / 2f - (320 - pos.x) / (120 * ko) - 0.5f;
-        pY2 = Variables.Instance.maxXY / 2f - (480 - pos.y) / (120 * ko) - 0.5f;
+        pX2 = Variables.Instance.maxXY / 2f - (320 - pos.x) / (120 * fieldScale) - 0.5f;
+        pY2 = Variables.Instance.maxXY / 2f - (480 - pos.y) / (120 * fieldScale) - 0.5f;
         nX2 = Mathf.RoundToInt(pX2);
         nY2 = Mathf.RoundToInt(pY2);
         // The drag acts only when it enters a different cell. The 0.4 tolerance is tighter than
@@ -147,35 +147,35 @@ public class SPGame : MonoBehaviour {
 
 		if (Time.time >= lastTime) {
 			if (!Variables.Instance.hintMenu && !Variables.Instance.hint && !Variables.Instance.levelComplete) {
-				// These are integer divisions. In box 0, iks is 2, so the hint button is nudged
+				// These are integer divisions. In box 0, hintRate is 2, so the hint button is nudged
 				// after 30 seconds and then every 15 seconds. In other boxes, this happens after
 				// 60 seconds and then every 30.
-				if (Time.time - Variables.Instance.timeLevelStart >= 60 / iks) {
+				if (Time.time - Variables.Instance.timeLevelStart >= 60 / hintRate) {
 					if (Variables.Instance.currentBox == 0) {
 						// In box 0, from level 2 on, the first nudge while the hint animation is
-						// playing also opens the RULES4 screen. rul4 makes that happen only once
+						// playing also opens the RULES4 screen. rules4Shown makes that happen only once
 						// per scene.
-						if (!rul4 && buttonHint.GetComponent<Animation> ().isPlaying && Variables.Instance.currentLevel > 1) {
+						if (!rules4Shown && buttonHint.GetComponent<Animation> ().isPlaying && Variables.Instance.currentLevel > 1) {
 							buttonHint.GetComponent<Animation> ().Play ("ShowButtonPlay");
 							Menu.Instance.Show ("RULES4");
-							rul4 = true;
+							rules4Shown = true;
 						} else
 							buttonHint.GetComponent<Animation> ().Play ("CompleteScaleLoop");
 					} else
 						buttonHint.GetComponent<Animation> ().Play ("ShowButtonPlay");
 				}
-				lastTime = Time.time + 30 / iks;
+				lastTime = Time.time + 30 / hintRate;
 			}
 		}
 
         if (nextAnim)
         {
-            // dd oscillates between 0 and 1, so the Next button blinks between the two background
+            // blink oscillates between 0 and 1, so the Next button blinks between the two background
             // colours until lastSecTime passes.
-            dd = (Mathf.Sin(Time.time * 30f) + 1) / 2;
-            tempColor.r = FonDown.Instance.color1.r * dd + FonDown.Instance.color2.r * (1 - dd);
-            tempColor.g = FonDown.Instance.color1.g * dd + FonDown.Instance.color2.g * (1 - dd);
-            tempColor.b = FonDown.Instance.color1.b * dd + FonDown.Instance.color2.b * (1 - dd);
+            blink = (Mathf.Sin(Time.time * 30f) + 1) / 2;
+            tempColor.r = FonDown.Instance.color1.r * blink + FonDown.Instance.color2.r * (1 - blink);
+            tempColor.g = FonDown.Instance.color1.g * blink + FonDown.Instance.color2.g * (1 - blink);
+            tempColor.b = FonDown.Instance.color1.b * blink + FonDown.Instance.color2.b * (1 - blink);
             tempColor.a = 1;
             buttonNextImg.color = tempColor;
             // Once the blink ends, the button settles on color1 and plays its show animation.
@@ -235,24 +235,24 @@ public class SPGame : MonoBehaviour {
 		Variables.Instance.showedSQ = 0;
 		Variables.Instance.levelComplete = false;
 
-		TextMesh t5 = GameObject.Find ("5x5").GetComponent<TextMesh> ();
+		TextMesh txtBoxTitle = GameObject.Find ("5x5").GetComponent<TextMesh> ();
 		
 		// numLevelsMax is the number of level nodes in the current box's data, which caps
 		// currentLevel in LevelNext1.
 		Variables.Instance.numLevelsMax = Assets.Instance.nodelist[Variables.Instance.currentBox].Count;
         
-		t5.text = Variables.Instance.boxTitle[Variables.Instance.currentBox];
-		t5.color = Variables.Instance.HexToRGB(Variables.Instance.colorTitle[Variables.Instance.currentBox]);
+		txtBoxTitle.text = Variables.Instance.boxTitle[Variables.Instance.currentBox];
+		txtBoxTitle.color = Variables.Instance.HexToRGB(Variables.Instance.colorTitle[Variables.Instance.currentBox]);
 		
 		Variables.Instance.maxXY = Variables.Instance.levelSize[Variables.Instance.currentBox];
 		// Boards are square, so maxSQ = maxXY². Indices are stored as bytes, which limits a board
 		// to 256 cells.
 		Variables.Instance.maxSQ = Variables.Instance.maxXY * Variables.Instance.maxXY;
-		ko = 1;
+		fieldScale = 1;
         // Boards wider than 5 are shrunk so they fill the width of a 5x5 board. For example, at 7
-        // wide ko is about 0.714. NewSquares scales the field by the same factor, so Pos stays
+        // wide fieldScale is about 0.714. NewSquares scales the field by the same factor, so Pos stays
         // aligned.
-        if (Variables.Instance.maxXY > 5) ko = 5f / Variables.Instance.maxXY;
+        if (Variables.Instance.maxXY > 5) fieldScale = 5f / Variables.Instance.maxXY;
 
         Variables.Instance.spGame = this;
 		Variables.Instance.layer = 0;
@@ -263,12 +263,12 @@ public class SPGame : MonoBehaviour {
 		txtNumLevel.text = "level "+ Variables.Instance.currentLevel;
 		
 		
-		// iks doubles the hint-timer speed in Update for box 0, where hints are nudged more often.
-		iks = 1;
+		// hintRate doubles the hint-timer speed in Update for box 0, where hints are nudged more often.
+		hintRate = 1;
 		if (Variables.Instance.currentBox == 0){
 			buttonStore.SetActive(false);
 			if (Variables.Instance.currentLevel == 1) Invoke("ShowRules",1);
-			iks = 2;
+			hintRate = 2;
 		}
 		else buttonRules.SetActive(false);
 
@@ -452,7 +452,7 @@ public class SPGame : MonoBehaviour {
 		}
         if (Variables.Instance.maxXY > 5)
         {
-			// This is the same 5/maxXY factor as ko, so the field and the underlay scale together.
+			// This is the same 5/maxXY factor as fieldScale, so the field and the underlay scale together.
 			field.transform.localScale = new Vector3(5f / Variables.Instance.maxXY,5f / Variables.Instance.maxXY,1);
 			sqDown.transform.localScale = field.transform.localScale;
         }
