@@ -8,18 +8,18 @@ public class Cam : MonoBehaviour {
 	public static Cam Instance;
 
 	public Vector3 posUpMenu, posDownMenu, sdvigRight, sdvigLeft;
-	// 640 world units across the screen, centred on (320, 480)
-	float k;
+	// world units per screen pixel: 640 units across the screen, centred on (320, 480)
+	float unitsPerPixel;
 	// the object under the finger when it went down
 	string pressed = string.Empty;
 
 	void Awake () {
 		Instance = this;
 		DontDestroyOnLoad (this);
-		k = 640f / Screen.width;
-		posUpMenu = new Vector3 (320f, 480f + Screen.height * k / 2f, 0f);
-		posDownMenu = new Vector3 (320f, 480f - Screen.height * k / 2f, 0f);
-		sdvigRight = new Vector3 (Screen.width * k / 2f, 0f, 0f);
+		unitsPerPixel = 640f / Screen.width;
+		posUpMenu = new Vector3 (320f, 480f + Screen.height * unitsPerPixel / 2f, 0f);
+		posDownMenu = new Vector3 (320f, 480f - Screen.height * unitsPerPixel / 2f, 0f);
+		sdvigRight = new Vector3 (Screen.width * unitsPerPixel / 2f, 0f, 0f);
 		sdvigLeft = -sdvigRight;
 		AudioManager.Instance.Begin ();
 	}
@@ -27,7 +27,7 @@ public class Cam : MonoBehaviour {
 	void Update () {
 		bool down = Input.GetMouseButtonDown (0), up = Input.GetMouseButtonUp (0);
 		if (!down && !up && !Input.GetMouseButton (0)) return;
-		Vector2 p = new Vector2 (320f + (Input.mousePosition.x - Screen.width / 2f) * k, 480f + (Input.mousePosition.y - Screen.height / 2f) * k);
+		Vector2 p = new Vector2 (320f + (Input.mousePosition.x - Screen.width / 2f) * unitsPerPixel, 480f + (Input.mousePosition.y - Screen.height / 2f) * unitsPerPixel);
 		Collider2D hit = Physics2D.OverlapPoint (p);
 		string under = hit != null ? hit.name : string.Empty;
 		if (down) pressed = under;
